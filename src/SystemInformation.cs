@@ -41,7 +41,6 @@ namespace SystemInformation
             JObject json = JObject.Parse(reqJson);
 
             systemInformation.customerId = json["CUSTOMER_ID"].ToString();
-            systemInformation.customerId = "422845";
 
             MITARIXUtil.mitarixUrl = json["MITARIX_URL"].ToString();
             if ((bool)json["ISCLIENT"])
@@ -66,7 +65,7 @@ namespace SystemInformation
             string respContent = string.Empty;
             try
             {
-                respContent = File.ReadAllText(@"C:\Users\admin\AppData\Local\EvveVo\SATResult.json");
+                respContent = MITARIXUtil.getSysInfoFromMITARIX(systemInformation.customerId, getDeviceUUID(), systemInformation.installationType);
             }
             catch (Exception ex)
             {
@@ -84,11 +83,8 @@ namespace SystemInformation
                 mitarixResp = JsonConvert.DeserializeObject<ISystemInformation_Res>(respContent);
             }
 
-            saveAsHtml(Path.Combine(Environment.CurrentDirectory,"output.html"),mitarixResp_Client);
-
-            Environment.Exit(0);
-
             runSystemInfo();
+            saveAsHtml(Path.Combine(Environment.CurrentDirectory,"output.html"),systemInformation);
             string resContent = JsonConvert.SerializeObject(systemInformation, Formatting.Indented);
             if (!Directory.Exists(Path.GetDirectoryName(fPath)))
             {

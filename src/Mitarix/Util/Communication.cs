@@ -2,8 +2,10 @@ using log4net;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 
 namespace SystemInformation.Util
 {
@@ -92,6 +94,48 @@ namespace SystemInformation.Util
             finally
             {
                 response = null; ;
+            }
+        }
+    }
+
+    class Communication
+    {
+        public static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(Communication));
+
+        /// <summary>
+        /// Sends the request (a POST carries postData as its JSON body). Returns the response, the error response
+        /// when the server answers with an error status, and null when no answer comes at all.
+        /// </summary>
+        public WebResponse urlRequest(string url, string method, string postData)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            try
+            {
+                if (method.Equals("POST"))
+                {
+                    byte[] body = Encoding.UTF8.GetBytes(postData);
+                    request.ContentType = "application/json";
+                    request.ContentLength = body.Length;
+                    using (Stream stream = request.GetRequestStream())
+                    {
+                        stream.Write(body, 0, body.Length);
+                    }
+                }
+                return request.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                log.Error(ex.Message, ex);
+                return ex.Response;
+            }
+        }
+
+        public string getResponseMessage(HttpWebResponse response)
+        {
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                return reader.ReadToEnd();
             }
         }
     }

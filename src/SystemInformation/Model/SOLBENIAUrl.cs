@@ -1,0 +1,8 @@
+namespace SystemInformation
+{
+    public class SOLBENIAUrl
+    {
+        public string urlKey { get; set; }
+        public string urlAddr { get; set; }
+    }
+}
