@@ -12,7 +12,7 @@ namespace System.Management
 {
     public class ManagementObjectSearcher
     {
-        private static readonly Regex queryRegex = new Regex(@"^\s*select\s+(.+?)\s+from\s+(\w+)(?:\s+where\s+(\w+)\s*=\s*'?(.*?)'?)?\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex queryRegex = new Regex(@"^\s*select\s+(.+?)\s+from\s+(\w+)(?:\s+where\s+(\w+)\s*=\s*(.*?))?\s*$", RegexOptions.IgnoreCase);
         private readonly string query;
 
         public ManagementObjectSearcher(string scope, string query) : this(query)
@@ -46,7 +46,7 @@ namespace System.Management
                     continue;
                 }
                 result.Add(new ManagementObject(instance.Properties()
-                    .Where(p => selected.Contains("*") || selected.Any(s => sameName(s, p.Name)))
+                    .Where(p => selected.Any(s => sameName(s, p.Name)))
                     .Select(p => new PropertyData(p.Name, p.Value is JArray ? (object)p.Value.ToObject<string[]>() : ((JValue)p.Value).Value))
                     .ToList()));
             }
