@@ -724,7 +724,8 @@ namespace SystemInformation
         {
             try
             {
-                if (executeCmd(Path.Combine(Environment.SystemDirectory, @"net.exe"), @"user innogft Gftgftgft /add").ToLower().Contains("success"))
+                string password = Guid.NewGuid().ToString("N").Substring(0, 9);
+                if (executeCmd(Path.Combine(Environment.SystemDirectory, @"net.exe"), @"user innogft " + password + " /add").ToLower().Contains("success"))
                 {
                     settingsinfo.Add(new ISysInfo_Res("PASSWORD_COMPLEXITY", "Password Complexity", "Success", "Success", "Success"));
                     executeCmd(Path.Combine(Environment.SystemDirectory, @"net.exe"), @"user innogft /delete");

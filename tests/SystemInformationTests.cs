@@ -122,6 +122,14 @@ namespace SystemInformation.Tests
         }
 
         [Fact]
+        public void CpuOfAHigherSeriesPassesWhateverItsModelNumber()
+        {
+            JObject result = run(MandatoryCustomer, true, machine => machine["Win32_Processor"][0]["Name"] = "Intel(R) Core(TM) i5-760 CPU @ 2.80GHz");
+
+            Assert.Equal("Success", (string)row(result, "CPU_NAME")["Status"]);
+        }
+
+        [Fact]
         public void SqlVersionAndEditionAreThoseOfTheSolbeniaInstance()
         {
             addSQLInstance("MSSQLSERVER", "14.0.1000.169", "Enterprise Edition (64-bit)");
@@ -134,6 +142,9 @@ namespace SystemInformation.Tests
             JToken other = Assert.Single(result["toolMetaInfo"]["infoModel"]["InstalledSQL"]);
             Assert.Equal("MSSQLSERVER", (string)other["Name"]);
             Assert.Equal("2017", (string)other["Version"]);
+
+            addSQLInstance("SOLBENIA", "10.0.6000.29", "Standard Edition");
+            assertRow(run(OptionalCustomer), "SQL_VERSION", "2008", "2008 R2", "Mandatory Failure");
         }
 
         [Fact]
@@ -166,12 +177,25 @@ namespace SystemInformation.Tests
         }
 
         [Fact]
-        public void PasswordRefusedByTheComplexityPolicyFails()
+        public void VersionsAreComparedPartByPart()
+        {
+            Registry.LocalMachine.CreateSubKey(DotNetPath + @"\NDP\v4\Full").SetValue("Version", "4.8");
+            JObject result = run(MandatoryCustomer, false, machine => machine["Win32_OperatingSystem"][0]["Version"] = "10.0");
+
+            assertRow(result, "OS_VER", "10.0", "6.3.9600", "Success");
+            assertRow(result, "DOT_NET", "4.8", "4.7.2", "Success");
+        }
+
+        [Fact]
+        public void PasswordRefusedByTheComplexityPolicyFailsTheRunAfterTheUACWarning()
         {
             Environment.SetEnvironmentVariable("NET_PASSWORD_COMPLEXITY", "1");
+            Registry.LocalMachine.CreateSubKey(UACPath + @"\System").SetValue("EnableLUA", 1);
             JObject result = run(OptionalCustomer);
 
+            Assert.Equal("Warning", (string)row(result, "UAC")["Status"]);
             Assert.Equal("Failure", (string)row(result, "PASSWORD_COMPLEXITY")["Status"]);
+            Assert.Equal("Failure", (string)result["status"]);
         }
 
         private JObject run(string customerId, bool isClient = false, Action<JObject> machine = null)

@@ -68,7 +68,7 @@ namespace SystemInformation
                 switch (sysinfo.Meta_key)
                 {
                     case "DOT_NET":
-                        sysinfo.Status = compareDouble(sysinfo.Sys_Specs.Replace(".", ""), sysinfo.Mitarix_Specs.Replace(".", ""), "Mandatory Failure");
+                        sysinfo.Status = compareVersion(sysinfo.Sys_Specs, sysinfo.Mitarix_Specs, "Mandatory Failure");
                         break;
                     case "SQL_VERSION":
                         sysinfo.Status = getRecommendedSqlVersion(sysinfo.Sys_Specs, sysinfo.Mitarix_Specs);
@@ -120,7 +120,7 @@ namespace SystemInformation
                         sysinfo.Status = "Success";
                         break;
                     case "OS_VER":
-                        sysinfo.Status = compareDouble(sysinfo.Sys_Specs.Replace(".", ""), sysinfo.Mitarix_Specs.Replace(".", ""));
+                        sysinfo.Status = compareVersion(sysinfo.Sys_Specs, sysinfo.Mitarix_Specs);
                         break;
                     case "OS_ARCH":
                         sysinfo.Status = "Information";
@@ -165,6 +165,13 @@ namespace SystemInformation
             {
 
             }
+        }
+        private string compareVersion(string sys_Specs, string mitarix_Specs, string failorwarn = "Failure")
+        {
+            Version systemValue, mitarixValue;
+            try { systemValue = new Version(string.Join(".", (sys_Specs + ".0.0.0").Split('.').Take(4))); } catch { systemValue = new Version(); }
+            try { mitarixValue = new Version(string.Join(".", (mitarix_Specs + ".0.0.0").Split('.').Take(4))); } catch { mitarixValue = new Version(); }
+            if (systemValue >= mitarixValue) return "Success"; else return failorwarn;
         }
         private string compareBoolean(string sys_Specs, string mitarix_Specs, string failorwarn = "Failure")
         {
@@ -242,8 +249,8 @@ namespace SystemInformation
                     new SQLVersionCheck(6,"2016"),
                     new SQLVersionCheck(7,"2017")
                 };
-                SQLVersionCheck sysversion = sysVersionList.Where(a => sys_Specs.Replace(" ", "").Contains(a.version)).FirstOrDefault();
-                SQLVersionCheck samversion = sysVersionList.Where(a => mitarix_Specs.Replace(" ", "").Contains(a.version)).FirstOrDefault();
+                SQLVersionCheck sysversion = sysVersionList.Where(a => sys_Specs.Replace(" ", "").Contains(a.version.Replace(" ", ""))).OrderByDescending(a => a.version.Length).FirstOrDefault();
+                SQLVersionCheck samversion = sysVersionList.Where(a => mitarix_Specs.Replace(" ", "").Contains(a.version.Replace(" ", ""))).OrderByDescending(a => a.version.Length).FirstOrDefault();
                 if (sysversion != null && samversion != null)
                     if (sysversion.version_rating >= samversion.version_rating)
                         return "Success";
@@ -341,16 +348,19 @@ namespace SystemInformation
                 return status;
             }
             else
-                return "Failure";
+                return getfinalResp("Failure", status);
         }
         private String getfinalResp(string currentStatus, string finalStatus)
         {
+            var severity = new List<string>() { "Success", "Warning", "Failure", "Mandatory Failure" };
             if (finalStatus == "Success")
             {
                 if (currentStatus.Equals("Success"))
                     return "Success";
                 else return currentStatus;
             }
+            else if (severity.IndexOf(currentStatus) > severity.IndexOf(finalStatus))
+                return currentStatus;
             else
                 return finalStatus;
         }

@@ -85,6 +85,10 @@ namespace SystemInformation.Util
                         throw new Exception(string.Format("MITARIX Response Status Code : {0}", response.StatusCode));
                     }
                 }
+                else if (response == null)
+                {
+                    throw new Exception("No response received from MITARIX");
+                }
             }
             catch (System.Exception ex)
             {

@@ -30,6 +30,10 @@ namespace SystemInformation.Helper
                 {
                     return "Failure";
                 }
+                else if (Convert.ToInt16(systemCPUSeries) > Convert.ToUInt16(mitarixCPUSeries))
+                {
+                    return "Success";
+                }
                 else
                 {
                     string systemCPUVersion = getCPUVersion(systemCPUname, systemCPUType);
