@@ -250,9 +250,9 @@ namespace SystemInformation
                     new SQLVersionCheck(7,"2017")
                 };
                 SQLVersionCheck sysversion = sysVersionList.Where(a => sys_Specs.Replace(" ", "").Contains(a.version.Replace(" ", ""))).OrderByDescending(a => a.version.Length).FirstOrDefault();
-                SQLVersionCheck samversion = sysVersionList.Where(a => mitarix_Specs.Replace(" ", "").Contains(a.version.Replace(" ", ""))).OrderByDescending(a => a.version.Length).FirstOrDefault();
-                if (sysversion != null && samversion != null)
-                    if (sysversion.version_rating >= samversion.version_rating)
+                SQLVersionCheck mitarixVersion = sysVersionList.Where(a => mitarix_Specs.Replace(" ", "").Contains(a.version.Replace(" ", ""))).OrderByDescending(a => a.version.Length).FirstOrDefault();
+                if (sysversion != null && mitarixVersion != null)
+                    if (sysversion.version_rating >= mitarixVersion.version_rating)
                         return "Success";
                     else
                         return "Mandatory Failure";
