@@ -371,7 +371,7 @@ namespace SystemInformation
 
         private double getRAM()
         {
-            return Math.Round(Double.Parse(getInfoFromSystem("Win32_OPeratingSystem", "TotalVisibleMemorySize")) / Math.Pow(1024, 2), 2); ;
+            return Math.Round(Double.Parse(getInfoFromSystem("Win32_OPeratingSystem", "TotalVisibleMemorySize")) / Math.Pow(1024, 2), 2);
         }
 
         private double getFreeRAM()

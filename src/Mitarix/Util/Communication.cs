@@ -97,7 +97,7 @@ namespace SystemInformation.Util
             }
             finally
             {
-                response = null; ;
+                response = null;
             }
         }
     }
