@@ -104,11 +104,11 @@ namespace SystemInformation
                 {
                     case "RAM":
                         sysinfo.Status = compareDouble(sysinfo.Sys_Specs.Replace("GB", string.Empty), sysinfo.Mitarix_Specs.Replace("GB", string.Empty));
-                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + string.Empty + "GB"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + string.Empty + "GB";
+                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + "GB"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + "GB";
                         break;
                     case "RAM_FREE":
                         sysinfo.Status = compareDouble(sysinfo.Sys_Specs.Replace("GB", string.Empty), sysinfo.Mitarix_Specs.Replace("GB", string.Empty));
-                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + string.Empty + "GB"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + string.Empty + "GB";
+                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + "GB"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + "GB";
                         break;
                     case "CPU_CORE":
                         sysinfo.Status = compareDouble(sysinfo.Sys_Specs, sysinfo.Mitarix_Specs);
@@ -127,11 +127,11 @@ namespace SystemInformation
                         break;
                     case "HARDDISK_SIZE":
                         sysinfo.Status = compareDouble(sysinfo.Sys_Specs.Replace("GB", string.Empty), sysinfo.Mitarix_Specs.Replace("GB", string.Empty));
-                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + string.Empty + "GB"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + string.Empty + "GB";
+                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + "GB"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + "GB";
                         break;
                     case "NETWORK_SPEED":
                         sysinfo.Status = compareDouble(sysinfo.Sys_Specs.Replace("Mbps", string.Empty), sysinfo.Mitarix_Specs);
-                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + string.Empty + "Mbps"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + string.Empty + "Mbps";
+                        sysinfo.Mitarix_Specs = sysinfo.Mitarix_Specs + "Mbps"; sysinfo.Sys_Specs = sysinfo.Sys_Specs + "Mbps";
                         break;
                     case "DHCP_ENABLED":
                         sysinfo.Status = compareBoolean(sysinfo.Sys_Specs.Replace("Mbps", string.Empty), sysinfo.Mitarix_Specs);

@@ -85,9 +85,9 @@ namespace SystemInformation.Helper
                 switch (cpuType)
                 {
                     case ServerCPU:
-                        return Regex.Match(cpuName, ServerCPURegex).Value.ToString();
+                        return Regex.Match(cpuName, ServerCPURegex).Value;
                     case DesktopCPU:
-                        return Regex.Match(cpuName, DesktopCPURegex).Value.ToString();
+                        return Regex.Match(cpuName, DesktopCPURegex).Value;
                     default:
                         return string.Empty;
                 }
